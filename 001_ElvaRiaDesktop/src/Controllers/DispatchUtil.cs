@@ -1,0 +1,75 @@
+namespace ElvaRia.Desktop.Controllers
+{
+    using System;
+    using System.Threading;
+    using System.Windows;
+    using System.Windows.Threading;
+
+    /// <summary>
+    /// The dispatch utility class.
+    /// </summary>
+    internal static class DispatchUtil
+    {
+        /// <summary>
+        /// The dispose delay.
+        /// </summary>
+        private const int DISPOSE_DELAY = 2000;
+
+        /// <summary>
+        /// Disposes later in the UI.
+        /// </summary>
+        /// <param name="component">The component.</param>
+        public static void DisposeLaterInUi(this FrameworkElement component)
+        {
+            // The wait runs on a pool thread, so the caller returns at once instead of blocking
+            // for 2000 ms.
+            ThreadPool.QueueUserWorkItem(
+                (object callbackState) =>
+                {
+                    Thread.Sleep(DISPOSE_DELAY);
+
+                    // Dispose the framework controller.
+                    if ((component != null) &&
+                        (component is IDisposable))
+                    {
+                        // Dispose runs on the UI thread because WPF elements belong to the thread
+                        // that created them.
+                        Action call = () =>
+                        {
+                            try
+                            {
+                                (component as IDisposable).Dispose();
+                            }
+                            catch
+                            {
+                            }
+                        };
+
+                        // Any exception from Dispose is swallowed.
+                        call.Dispatch();
+                    }
+                });
+        }
+
+        /// <summary>
+        /// Dispatches the specified callback.
+        /// </summary>
+        /// <param name="callback">The callback.</param>
+        public static void Dispatch(this Action callback)
+        {
+            try
+            {
+                // With no current Application the callback is silently dropped.
+                if (Application.Current != null)
+                {
+                    // Invoke is synchronous, so the calling thread waits until the callback
+                    // finishes; exceptions are swallowed.
+                    Application.Current.Dispatcher.Invoke(callback);
+                }
+            }
+            catch
+            {
+            }
+        }
+    }
+}
