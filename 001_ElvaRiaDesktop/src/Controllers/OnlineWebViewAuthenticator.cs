@@ -4,7 +4,6 @@ using System.Web;
 using System.Windows.Controls;
 using System.Windows.Navigation;
 using System.Threading;
-using ElvaRia.Desktop.Diagnostics;
 
 namespace ElvaRia.Desktop.Controllers
 {

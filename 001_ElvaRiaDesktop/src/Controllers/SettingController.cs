@@ -1,4 +1,3 @@
-using ElvaRia.Desktop.Diagnostics;
 using System;
 using System.ComponentModel.Design;
 using System.Configuration;

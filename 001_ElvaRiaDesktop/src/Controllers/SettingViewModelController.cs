@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.Design;
-using ElvaRia.Desktop.Diagnostics;
 
 namespace ElvaRia.Desktop.Controllers
 {

@@ -1,0 +1,50 @@
+using System.ComponentModel;
+using System.Windows;
+
+namespace ElvaRia.Desktop
+{
+    /// <summary>
+    /// Account setting state: the e-mail address used to find the user's SSO URL.
+    /// </summary>
+    class AccountSettingViewModel : INotifyPropertyChanged
+    {
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChangedEventHandler handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public Visibility AccoutnVisibility
+        {
+            get { return accoutnVisibility; }
+            set
+            {
+                if (accoutnVisibility != value)
+                {
+                    accoutnVisibility = value;
+                    OnPropertyChanged("AccoutnVisibility");
+                }
+            }
+        }
+        Visibility accoutnVisibility;
+
+        public string EmailAddress
+        {
+            get { return emailAddress; }
+            set
+            {
+                if (emailAddress != value)
+                {
+                    emailAddress = value;
+                    OnPropertyChanged("EmailAddress");
+                }
+            }
+        }
+        string emailAddress;
+    }
+}
