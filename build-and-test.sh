@@ -11,7 +11,7 @@ fi
 
 dotnet build ElvaRia.sln
 
-dotnet stubs/OnlineService/bin/Debug/net10.0/OnlineService.dll --urls http://localhost:5080 &
+dotnet stubs/OnlineService/bin/Debug/net10.0/OnlineService.dll --urls http://localhost:5080 > "${TMPDIR:-/tmp}/online-service.log" 2>&1 &
 service_pid=$!
 trap 'kill "$service_pid" 2>/dev/null || true' EXIT
 for _ in $(seq 1 60); do
