@@ -1,30 +1,25 @@
 using System;
 using System.IO;
 using ElvaRia.Desktop.Controllers;
-using ElvaRia.Desktop.InstallerActions;
 using Microsoft.Deployment.WindowsInstaller;
 using Xunit;
 
 namespace ElvaRia.Desktop.Tests
 {
     /// <summary>
-    /// The installer action, through a real DTF session on the Windows Installer stand-in
+    /// The installer action, run by the Windows Installer host stand-in through a real DTF session
     /// (libmsi.so reads the session's properties from the environment).
     /// </summary>
     public class InstallerActionTests
     {
         static ActionResult Run(string customActionData)
         {
-            Environment.SetEnvironmentVariable("CustomActionData", customActionData);
-            using (var session = Session.FromHandle(new IntPtr(1), false))
-            {
-                return CustomActions.CreateUniqueSsoAccess(session);
-            }
+            return WindowsInstallerHost.Program.RunCreateUniqueSsoAccess(customActionData);
         }
 
         static string UniqueSettingsFile()
         {
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), @"ElvaRia\ElvaRia.Desktop\", "settings.unique.xml");
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), FileNames.DIR_NAME, FileNames.SETTINGS_UNIQUE_FILE_NAME);
         }
 
         [Fact]
