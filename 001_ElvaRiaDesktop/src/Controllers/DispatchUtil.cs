@@ -57,19 +57,16 @@ namespace ElvaRia.Desktop.Controllers
         /// <param name="callback">The callback.</param>
         public static void Dispatch(this Action callback)
         {
-            try
+            // With no current Application there is no UI thread to run the callback on, and the
+            // caller is told so.
+            if (Application.Current == null)
             {
-                // With no current Application the callback is silently dropped.
-                if (Application.Current != null)
-                {
-                    // Invoke is synchronous, so the calling thread waits until the callback
-                    // finishes; exceptions are swallowed.
-                    Application.Current.Dispatcher.Invoke(callback);
-                }
+                throw new InvalidOperationException("No application is running to dispatch to.");
             }
-            catch
-            {
-            }
+
+            // Invoke is synchronous, so the calling thread waits until the callback finishes;
+            // its exceptions reach the caller.
+            Application.Current.Dispatcher.Invoke(callback);
         }
     }
 }
