@@ -94,7 +94,7 @@ namespace ElvaRia.Desktop.Controllers
     }
 
     /// <summary>
-    /// Navigate to the online login site and watch where the navigation ends.
+    /// Navigate to the URL being validated and watch where the navigation ends.
     /// </summary>
     /// <param name="objState">the state object of validation</param>
     private void ValidateUrl(object objState)
@@ -106,16 +106,13 @@ namespace ElvaRia.Desktop.Controllers
         // driven on a dispatcher thread, not on the pool thread running this method.
         Action dispatchWork = new Action(() =>
         {
-          OnlineSiteManager site = this.GetService<OnlineSiteManager>();
-          string loginUrl = site.GetOnlineLoginSite();
-
           WebBrowser browser = new WebBrowser();
           browser.Navigated += new NavigatedEventHandler(browser_Navigated);
           browser.Navigating += new NavigatingCancelEventHandler(browser_Navigating);
           // Each browser carries its own state in Tag, so concurrent validations each report the
           // URL they were started with.
           browser.Tag = state;
-          browser.Navigate(loginUrl);
+          browser.Navigate(state.Url);
           return;
         });
         DispatchUtil.Dispatch(dispatchWork);
