@@ -13,7 +13,7 @@ namespace ElvaRia.Desktop
             base.OnStartup(e);
 
             // Subscribed before service setup so exceptions raised there on the UI thread are
-            // swallowed too.
+            // shown too.
             this.Dispatcher.UnhandledException += Dispatcher_UnhandledException;
 
             UiServiceProvider.InitializeServices(null);
@@ -23,9 +23,11 @@ namespace ElvaRia.Desktop
 
         private void Dispatcher_UnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            // Marks every UI-thread exception as handled, so the dispatcher keeps the application
-            // running instead of shutting it down.
+            // Shows the error, then shuts the application down, since it may no longer be in a
+            // state to go on.
             e.Handled = true;
+            MessageBox.Show(e.Exception.Message, "ElvaRia Desktop", MessageBoxButton.OK, MessageBoxImage.Error);
+            this.Shutdown(1);
         }
 
         public void SetupWebBrowser()
