@@ -110,11 +110,6 @@ namespace ElvaRia.Desktop.Controllers
                         args.Result.Add(new SchoolSso() { Id = school.Id, Name = school.Name, SsoUrl = school.SsoUrl });
                     }
                 }
-
-                if (IsNewestSearch(args))
-                {
-                    OnSearchCompleted(args);
-                }
             }
             catch (Exception e)
             {
@@ -123,6 +118,12 @@ namespace ElvaRia.Desktop.Controllers
                 {
                     OnSearchAborted(args);
                 }
+                return;
+            }
+
+            if (IsNewestSearch(args))
+            {
+                OnSearchCompleted(args);
             }
         }
 

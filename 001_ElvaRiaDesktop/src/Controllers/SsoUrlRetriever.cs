@@ -140,14 +140,15 @@ namespace ElvaRia.Desktop.Controllers
                     string url = StringUtil.GetFormattedAipUrl(this, lookup.LoginUrl);
                     args.Url = url;
                 }
-
-                OnRetrieveCompleted(args);
             }
             catch (Exception e)
             {
                 args.Error = e;
                 OnRetrieveAborted(args);
+                return;
             }
+
+            OnRetrieveCompleted(args);
         }
 
         private void OnRetrieveStarted(UrlRetrieveEventArgs e)

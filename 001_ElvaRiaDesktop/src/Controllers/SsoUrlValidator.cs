@@ -98,13 +98,14 @@ namespace ElvaRia.Desktop.Controllers
                     try
                     {
                         ValidateUrlWithOnline(ssoUrl);
-                        this.OnValidationCompleted(args);
                     }
                     catch (Exception e)
                     {
                         args.Error = e;
                         this.OnValidationAborted(args);
+                        return;
                     }
+                    this.OnValidationCompleted(args);
                 };
             }
             ThreadPool.QueueUserWorkItem(callback);

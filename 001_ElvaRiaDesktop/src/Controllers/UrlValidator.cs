@@ -91,13 +91,14 @@ namespace ElvaRia.Desktop.Controllers
                     try
                     {
                         this.ValidateUrl(url);
-                        this.OnValidationCompleted(args);
                     }
                     catch (Exception e)
                     {
                         args.Error = e;
                         this.OnValidationAborted(args);
+                        return;
                     }
+                    this.OnValidationCompleted(args);
                 };
             }
             // From here on, Completed or Aborted is raised on a thread-pool thread, so UI handlers
