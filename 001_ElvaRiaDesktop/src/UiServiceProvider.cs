@@ -85,20 +85,21 @@ namespace ElvaRia.Desktop {
             Rect workingArea = SystemParameters.WorkArea;
             int screenWidth = (int)workingArea.Width;
             int screenHeight = (int)workingArea.Height;
-            // Centres a 897x600 window in the work area. Example: 1920x1040 gives x = (1920 - 897)
-            // / 2 = 511 and y = (1040 - 600) / 2 = 220. If the work area is smaller than the
-            // window, the position is clamped to 0. For a width of 800: (800 - 897) / 2 = -48,
-            // which overflows Right, so x becomes -97 and then 0.
-            int xPos = (int)(screenWidth - 897) / 2;
+            // Centres a 897x600 window in the work area. Example: 1920x1040 at (0, 0) gives x =
+            // (1920 - 897) / 2 = 511 and y = (1040 - 600) / 2 = 220; a taskbar on the left or top
+            // moves the work area and the window with it. If the work area is smaller than the
+            // window, the position is clamped to its left or top. For a width of 800 at 0:
+            // (800 - 897) / 2 = -48, which overflows Right, so x becomes -97 and then 0.
+            int xPos = (int)workingArea.Left + (int)(screenWidth - 897) / 2;
             if (xPos + 897 > workingArea.Right) {
                 xPos = (int)workingArea.Right - 897;
-                if (xPos < 0) { xPos = 0; }
+                if (xPos < workingArea.Left) { xPos = (int)workingArea.Left; }
             }
-            // Same rule as x; at exactly 0 the result is 0 either way.
-            int yPos = (int)(screenHeight - 600) / 2;
+            // Same rule as x; at exactly the top the result is the top either way.
+            int yPos = (int)workingArea.Top + (int)(screenHeight - 600) / 2;
             if (yPos + 600 > workingArea.Bottom) {
                 yPos = (int)workingArea.Bottom - 600;
-                if (yPos <= 0) { yPos = 0; }
+                if (yPos <= workingArea.Top) { yPos = (int)workingArea.Top; }
             }
             // WindowWidth and WindowHeight must stay equal to the 897 and 600 used in the centring
             // above.
