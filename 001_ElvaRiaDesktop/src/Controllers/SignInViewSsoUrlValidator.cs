@@ -19,7 +19,8 @@ namespace ElvaRia.Desktop.Controllers
     }
 
     /// <summary>
-    /// The disposed flag makes repeat calls do nothing. Errors from disposing the container are
+    /// The disposed flag makes repeat calls do nothing. The handlers of a validation still running
+    /// are removed from the helper services first. Errors from disposing the container are
     /// swallowed so that disposal never throws.
     /// </summary>
     protected virtual void Dispose(bool disposing)
@@ -28,6 +29,7 @@ namespace ElvaRia.Desktop.Controllers
       {
         try
         {
+          this.UnregisterEvents();
           this.services.Dispose();
         }
         catch
@@ -79,9 +81,9 @@ namespace ElvaRia.Desktop.Controllers
       // Raised before any helper starts, with empty arguments: no Source, Url or Error yet.
       this.OnValidationStarted(e);
 
-      // Handlers are added on every call and removed only on a completion or abort. A new
-      // validation should therefore start only after the previous one has ended, or each helper
-      // event will reach this object twice.
+      // Handlers are added on every call and removed only on a completion, an abort or Dispose.
+      // A new validation should therefore start only after the previous one has ended, or each
+      // helper event will reach this object twice.
       this.RegisterEvents();
 
       // With a known school, its stored SSO address is checked first. Otherwise the address is

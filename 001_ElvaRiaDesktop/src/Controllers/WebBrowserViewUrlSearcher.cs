@@ -28,6 +28,7 @@ namespace ElvaRia.Desktop.Controllers
             {
                 try
                 {
+                    UnregisterEvents();
                     services.Dispose();
                 }
                 catch
