@@ -48,7 +48,7 @@ namespace ElvaRia.Desktop.InstallerActions
             var document = Resources.settings_unique;
             document = document.Replace(UNIQUE_ACCESS_POINT_ENABLED_PLACEHOLDER, uniqueAccessPointEnabled.ToString().ToLower());
             document = document.Replace(SSO_URL_ENABLED_PLACEHOLDER, ssoUrlEnabled.ToString().ToLower());
-            document = document.Replace(SSO_URL_PLACEHOLDER, ssoUrl);
+            document = document.Replace(SSO_URL_PLACEHOLDER, System.Security.SecurityElement.Escape(ssoUrl));
 
             using (FileStream fileStream = new FileStream(uniqueAccessSettingsFile, FileMode.Create, FileAccess.ReadWrite, FileShare.None))
             {
