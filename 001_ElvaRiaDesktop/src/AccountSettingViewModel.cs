@@ -19,19 +19,19 @@ namespace ElvaRia.Desktop
         }
         public event PropertyChangedEventHandler PropertyChanged;
 
-        public Visibility AccoutnVisibility
+        public Visibility AccountVisibility
         {
-            get { return accoutnVisibility; }
+            get { return accountVisibility; }
             set
             {
-                if (accoutnVisibility != value)
+                if (accountVisibility != value)
                 {
-                    accoutnVisibility = value;
-                    OnPropertyChanged("AccoutnVisibility");
+                    accountVisibility = value;
+                    OnPropertyChanged("AccountVisibility");
                 }
             }
         }
-        Visibility accoutnVisibility;
+        Visibility accountVisibility;
 
         public string EmailAddress
         {

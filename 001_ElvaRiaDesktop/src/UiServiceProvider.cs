@@ -154,7 +154,7 @@ namespace ElvaRia.Desktop {
             services.AddService(typeof(SettingViewModel), settingViewModel);
 
             AccountSettingViewModel accountSettingViewModel = new AccountSettingViewModel() {
-                AccoutnVisibility = Visibility.Collapsed
+                AccountVisibility = Visibility.Collapsed
             };
             services.AddService(typeof(AccountSettingViewModel), accountSettingViewModel);
 

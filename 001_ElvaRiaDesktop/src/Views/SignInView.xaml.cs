@@ -463,7 +463,7 @@ namespace ElvaRia.Desktop.Views
                 var avml = services.GetService<AccountSettingViewModel>();
                 if (!skipSsoTextbox)
                 {
-                    avml.AccoutnVisibility = Visibility.Visible;
+                    avml.AccountVisibility = Visibility.Visible;
                 }
 
                 avml.EmailAddress = email;
@@ -475,7 +475,7 @@ namespace ElvaRia.Desktop.Views
                 svm.SsoUrlEnabled = false;
 
                 var avml = services.GetService<AccountSettingViewModel>();
-                avml.AccoutnVisibility = Visibility.Visible;
+                avml.AccountVisibility = Visibility.Visible;
                 avml.EmailAddress = email;
             }
             else
@@ -542,7 +542,7 @@ namespace ElvaRia.Desktop.Views
             {
                 // Direct sign-in clears the account e-mail and turns SSO off in the settings.
                 var svm = services.GetService<AccountSettingViewModel>();
-                svm.AccoutnVisibility = Visibility.Visible;
+                svm.AccountVisibility = Visibility.Visible;
                 svm.EmailAddress = null;
             }
 
@@ -638,7 +638,7 @@ namespace ElvaRia.Desktop.Views
                 var avml = services.GetService<AccountSettingViewModel>();
                 if (!skipSsoTextbox)
                 {
-                    avml.AccoutnVisibility = Visibility.Visible;
+                    avml.AccountVisibility = Visibility.Visible;
                 }
 
                 avml.EmailAddress = email;
@@ -650,7 +650,7 @@ namespace ElvaRia.Desktop.Views
                 svm.SsoUrlEnabled = false;
                 
                 var avml = services.GetService<AccountSettingViewModel>();
-                avml.AccoutnVisibility = Visibility.Visible;
+                avml.AccountVisibility = Visibility.Visible;
                 avml.EmailAddress = email;
             }
             else
