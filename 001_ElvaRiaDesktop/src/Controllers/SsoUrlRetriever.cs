@@ -135,9 +135,9 @@ namespace ElvaRia.Desktop.Controllers
                         throw new Exception("Cannot retrieve Single Sign On URL.");
                     }
 
-                    // The reported URL is loginUrl passed through GetFormattedAipUrl, which gets
+                    // The reported URL is loginUrl passed through GetFormattedApiUrl, which gets
                     // this retriever as its service provider.
-                    string url = StringUtil.GetFormattedAipUrl(this, lookup.LoginUrl);
+                    string url = StringUtil.GetFormattedApiUrl(this, lookup.LoginUrl);
                     args.Url = url;
                 }
             }

@@ -106,12 +106,12 @@ namespace ElvaRia.Desktop.Controllers
         }
 
         /// <summary>
-        /// Gets the formatted aip URL.
+        /// Gets the formatted API URL.
         /// </summary>
         /// <param name="parentProvider">The parent provider.</param>
         /// <param name="apiUrl">The API URL.</param>
-        /// <returns>The formatted aip URL.</returns>
-        public static string GetFormattedAipUrl(IServiceProvider parentProvider, string apiUrl)
+        /// <returns>The formatted API URL.</returns>
+        public static string GetFormattedApiUrl(IServiceProvider parentProvider, string apiUrl)
         {
             if (string.IsNullOrEmpty(apiUrl))
             {
