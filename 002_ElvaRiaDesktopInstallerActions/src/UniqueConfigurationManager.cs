@@ -35,9 +35,9 @@ namespace ElvaRia.Desktop.InstallerActions
         
         public void CreateNewUniqueAccessConfiguration(bool uniqueAccessPointEnabled, bool ssoUrlEnabled, string ssoUrl)
         {
-            var appDataDir = GetFolderPath(SpecialFolder.ProgramFiles);
+            var programFilesDir = GetFolderPath(SpecialFolder.ProgramFiles);
             var settingsDirPath = SETTING_DIR_NAME;
-            var settingsDir = Path.Combine(appDataDir, settingsDirPath);
+            var settingsDir = Path.Combine(programFilesDir, settingsDirPath);
             if (!Directory.Exists(settingsDir))
             {
                 Directory.CreateDirectory(settingsDir);

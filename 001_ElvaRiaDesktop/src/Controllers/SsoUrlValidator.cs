@@ -145,14 +145,14 @@ namespace ElvaRia.Desktop.Controllers
         void ValidateUrlWithOnline(string ssoUrl)
         {
             OnlineSiteManager osm = this.GetService<OnlineSiteManager>();
-            string ssoUrlSearchQuery = osm.GetSchoolSsoUrlValidationQuery();
+            string ssoUrlValidationQuery = osm.GetSchoolSsoUrlValidationQuery();
             string onlineApiSite = osm.GetOnlineApiSite();
             string ssoUrlEncoded = HttpUtility.UrlEncode(ssoUrl);
             // The query is a format string with {0} as the API site and {1} as the encoded URL.
             // For example, "a/b?c=d" is sent as "a%2fb%3fc%3dd".
-            string sUrlSearchQuery = string.Format(ssoUrlSearchQuery, onlineApiSite, ssoUrlEncoded);
+            string sUrlValidationQuery = string.Format(ssoUrlValidationQuery, onlineApiSite, ssoUrlEncoded);
 
-            HttpWebRequest request = WebRequest.Create(sUrlSearchQuery) as HttpWebRequest;
+            HttpWebRequest request = WebRequest.Create(sUrlValidationQuery) as HttpWebRequest;
             using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
             {
                 // Only 200 is accepted. GetResponse already throws for most 4xx and 5xx replies.

@@ -460,13 +460,13 @@ namespace ElvaRia.Desktop.Views
                 svm.SsoUrlEnabled = true;
                 svm.SsoUrl = selectedSchool.SsoUrl;
 
-                var avml = services.GetService<AccountSettingViewModel>();
+                var avm = services.GetService<AccountSettingViewModel>();
                 if (!skipSsoTextbox)
                 {
-                    avml.AccountVisibility = Visibility.Visible;
+                    avm.AccountVisibility = Visibility.Visible;
                 }
 
-                avml.EmailAddress = email;
+                avm.EmailAddress = email;
             }
             else if (StringUtil.IsValidEmailAddress(email))
             {
@@ -474,9 +474,9 @@ namespace ElvaRia.Desktop.Views
                 svm.SsoVisibility = Visibility.Visible;
                 svm.SsoUrlEnabled = false;
 
-                var avml = services.GetService<AccountSettingViewModel>();
-                avml.AccountVisibility = Visibility.Visible;
-                avml.EmailAddress = email;
+                var avm = services.GetService<AccountSettingViewModel>();
+                avm.AccountVisibility = Visibility.Visible;
+                avm.EmailAddress = email;
             }
             else
             {
@@ -541,9 +541,9 @@ namespace ElvaRia.Desktop.Views
 
             {
                 // Direct sign-in clears the account e-mail and turns SSO off in the settings.
-                var svm = services.GetService<AccountSettingViewModel>();
-                svm.AccountVisibility = Visibility.Visible;
-                svm.EmailAddress = null;
+                var avm = services.GetService<AccountSettingViewModel>();
+                avm.AccountVisibility = Visibility.Visible;
+                avm.EmailAddress = null;
             }
 
             {
@@ -635,13 +635,13 @@ namespace ElvaRia.Desktop.Views
                 svm.SsoUrlEnabled = true;
                 svm.SsoUrl = selectedSchool.SsoUrl;
 
-                var avml = services.GetService<AccountSettingViewModel>();
+                var avm = services.GetService<AccountSettingViewModel>();
                 if (!skipSsoTextbox)
                 {
-                    avml.AccountVisibility = Visibility.Visible;
+                    avm.AccountVisibility = Visibility.Visible;
                 }
 
-                avml.EmailAddress = email;
+                avm.EmailAddress = email;
             }
             else if (StringUtil.IsValidEmailAddress(email))
             {
@@ -649,9 +649,9 @@ namespace ElvaRia.Desktop.Views
                 svm.SsoVisibility = Visibility.Visible;
                 svm.SsoUrlEnabled = false;
                 
-                var avml = services.GetService<AccountSettingViewModel>();
-                avml.AccountVisibility = Visibility.Visible;
-                avml.EmailAddress = email;
+                var avm = services.GetService<AccountSettingViewModel>();
+                avm.AccountVisibility = Visibility.Visible;
+                avm.EmailAddress = email;
             }
             else
             {
