@@ -65,8 +65,7 @@ namespace ElvaRia.Desktop
                 if (settingViewModel.ViewOpened == false)
                 {
                     var settingController = services.GetService<SettingViewModelController>();
-                    var funcResult = settingController.IsSettingChanged();
-                    if (funcResult == true)
+                    if (settingController.IsSettingChanged())
                     {
                         settingController.RequestApplyingSettings();
                         // Clearing the change status keeps a later close from reapplying settings

@@ -90,13 +90,13 @@ namespace ElvaRia.Desktop {
             // moves the work area and the window with it. If the work area is smaller than the
             // window, the position is clamped to its left or top. For a width of 800 at 0:
             // (800 - 897) / 2 = -48, which overflows Right, so x becomes -97 and then 0.
-            int xPos = (int)workingArea.Left + (int)(screenWidth - 897) / 2;
+            int xPos = (int)workingArea.Left + (screenWidth - 897) / 2;
             if (xPos + 897 > workingArea.Right) {
                 xPos = (int)workingArea.Right - 897;
                 if (xPos < workingArea.Left) { xPos = (int)workingArea.Left; }
             }
             // Same rule as x; at exactly the top the result is the top either way.
-            int yPos = (int)workingArea.Top + (int)(screenHeight - 600) / 2;
+            int yPos = (int)workingArea.Top + (screenHeight - 600) / 2;
             if (yPos + 600 > workingArea.Bottom) {
                 yPos = (int)workingArea.Bottom - 600;
                 if (yPos <= workingArea.Top) { yPos = (int)workingArea.Top; }

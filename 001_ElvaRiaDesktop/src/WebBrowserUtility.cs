@@ -131,7 +131,7 @@ namespace ElvaRia.Desktop
     /// <returns>The Object for Scripting</returns>
     public static object GetBindableObjectForScripting(DependencyObject obj)
     {
-      return (object)obj.GetValue(BindableObjectForScriptingProperty);
+      return obj.GetValue(BindableObjectForScriptingProperty);
     }
 
     /// <summary>
@@ -153,8 +153,7 @@ namespace ElvaRia.Desktop
       WebBrowser s = o as WebBrowser;
       if (s != null)
       {
-        var value = e.NewValue;
-        s.ObjectForScripting = value;
+        s.ObjectForScripting = e.NewValue;
       }
     }
 

@@ -36,8 +36,7 @@ namespace ElvaRia.Desktop.InstallerActions
         public void CreateNewUniqueAccessConfiguration(bool uniqueAccessPointEnabled, bool ssoUrlEnabled, string ssoUrl)
         {
             var programFilesDir = GetFolderPath(SpecialFolder.ProgramFiles);
-            var settingsDirPath = SETTING_DIR_NAME;
-            var settingsDir = Path.Combine(programFilesDir, settingsDirPath);
+            var settingsDir = Path.Combine(programFilesDir, SETTING_DIR_NAME);
             if (!Directory.Exists(settingsDir))
             {
                 Directory.CreateDirectory(settingsDir);

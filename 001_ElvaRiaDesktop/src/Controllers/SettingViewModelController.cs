@@ -132,8 +132,7 @@ namespace ElvaRia.Desktop.Controllers
         // method unchanged.
         if (!string.IsNullOrEmpty(viewModel.EmailAddress))
         {
-          LogInMethods method = LogInMethods.SSO;
-          settings.SetLogInMethod(method);
+          settings.SetLogInMethod(LogInMethods.SSO);
         }
         this.settingChanged = true;
       }
@@ -147,8 +146,7 @@ namespace ElvaRia.Desktop.Controllers
         SettingController settings = this.GetService<SettingController>();
         settings.SetSsoUrl(viewModel.SsoUrl);
         // Any URL change selects SSO, including a change to an empty URL.
-        LogInMethods method = LogInMethods.SSO;
-        settings.SetLogInMethod(method);
+        settings.SetLogInMethod(LogInMethods.SSO);
         this.settingChanged = true;
       }
       else if (e.PropertyName == "SsoUrlEnabled")
@@ -158,8 +156,7 @@ namespace ElvaRia.Desktop.Controllers
         // Only enabling selects SSO. Disabling leaves the stored login method as it was.
         if (viewModel.SsoUrlEnabled)
         {
-          LogInMethods method = LogInMethods.SSO;
-          settings.SetLogInMethod(method);
+          settings.SetLogInMethod(LogInMethods.SSO);
         }
         this.settingChanged = true;
       }      

@@ -91,10 +91,8 @@ namespace ElvaRia.Desktop.Controllers
       // whole run.
       if (schoolSso != null)
       {
-        var ssoUrl = schoolSso.SsoUrl;
-
         var ssoUrlValidator = this.GetService<SsoUrlValidator>();
-        ssoUrlValidator.BeginValidation(source, ssoUrl);
+        ssoUrlValidator.BeginValidation(source, schoolSso.SsoUrl);
       }
       else
       {
@@ -151,11 +149,8 @@ namespace ElvaRia.Desktop.Controllers
     /// </summary>
     private void ssoUrlValidator_ValidationCompleted(object sender, UrlValidationEventArgs e)
     {
-			// Begin validating the url
-	    var source = e.Source;
-			var url = e.Url;
       var urlValidator = this.GetService<UrlValidator>();
-      urlValidator.BeginValidation(source, url);
+      urlValidator.BeginValidation(e.Source, e.Url);
     }
 
     /// <summary>
@@ -166,10 +161,7 @@ namespace ElvaRia.Desktop.Controllers
     {
       this.UnregisterEvents();
 
-      Exception originalException = e.Error;
-      string url = e.Url;
-
-      this.OnValidationAborted(new UrlValidationEventArgs { Error = originalException, Url = url });
+      this.OnValidationAborted(new UrlValidationEventArgs { Error = e.Error, Url = e.Url });
     }
 
     private void ssoUrlRetriever_RetrieveStarted(object sender, UrlRetrieveEventArgs e)
@@ -181,11 +173,8 @@ namespace ElvaRia.Desktop.Controllers
     /// </summary>
     private void ssoUrlRetriever_RetrieveCompleted(object sender, UrlRetrieveEventArgs e)
     {
-      var source = e.Source;
-      var url = e.Url;
-
-			var urlValidator = this.GetService<UrlValidator>();
-      urlValidator.BeginValidation(source, url);
+      var urlValidator = this.GetService<UrlValidator>();
+      urlValidator.BeginValidation(e.Source, e.Url);
     }
 
     private void ssoUrlRetriever_RetrieveAborted(object sender, UrlRetrieveEventArgs e)
@@ -203,18 +192,14 @@ namespace ElvaRia.Desktop.Controllers
     {
       this.UnregisterEvents();
 
-      var url = e.Url;
-      var source = e.Source;
-      this.OnValidationCompleted(new UrlValidationEventArgs { Url = url, Source = source });
+      this.OnValidationCompleted(new UrlValidationEventArgs { Url = e.Url, Source = e.Source });
     }
 
     private void urlValidator_ValidationAborted(object sender, UrlValidationEventArgs e)
     {
       this.UnregisterEvents();
 
-      var error = e.Error;
-      var source = e.Source;
-      this.OnValidationAborted(new UrlValidationEventArgs { Error = error, Source = source });
+      this.OnValidationAborted(new UrlValidationEventArgs { Error = e.Error, Source = e.Source });
     }
 
     /// <summary>

@@ -66,8 +66,6 @@ namespace ElvaRia.Desktop.Controllers
 
         public void BeginValidation(SsoUrlSources source, string ssoUrl)
         {
-            WaitCallback callback = null;
-
             UrlValidationEventArgs args = new UrlValidationEventArgs()
             {
                 Source = source,
@@ -91,9 +89,7 @@ namespace ElvaRia.Desktop.Controllers
                 args.Error = new Exception("Single Sign On URL is not in a valid format.");
                 OnValidationAborted(args); return;
             }
-            if (null == callback)
-            {
-                callback = (state) =>
+            WaitCallback callback = (state) =>
                 {
                     try
                     {
@@ -107,7 +103,6 @@ namespace ElvaRia.Desktop.Controllers
                     }
                     this.OnValidationCompleted(args);
                 };
-            }
             ThreadPool.QueueUserWorkItem(callback);
         }
 
@@ -119,8 +114,7 @@ namespace ElvaRia.Desktop.Controllers
         {
             bool bTrusted = false;
 
-            SsoUrlSources sourceTest = source;
-            switch (sourceTest)
+            switch (source)
             {
                 case SsoUrlSources.ManualUniqueAccess:
                     bTrusted = true;

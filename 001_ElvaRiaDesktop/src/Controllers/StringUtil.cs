@@ -135,9 +135,7 @@ namespace ElvaRia.Desktop.Controllers
             OnlineSiteManager online = parentProvider.GetService<OnlineSiteManager>();
             string onlineUrl = online.GetOnlineLoginSite();
 
-            lowerApi = string.Format("{0}/{1}", onlineUrl, apiUrl.TrimStart('/'));
-
-            return lowerApi;
+            return string.Format("{0}/{1}", onlineUrl, apiUrl.TrimStart('/'));
         }
     }
 }

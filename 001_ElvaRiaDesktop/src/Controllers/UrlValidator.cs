@@ -67,8 +67,6 @@ namespace ElvaRia.Desktop.Controllers
 
         public void BeginValidation(SsoUrlSources source, string url)
         {
-            WaitCallback callback = null;
-
             UrlValidationEventArgs args = new UrlValidationEventArgs()
             {
                 Source = source,
@@ -84,9 +82,7 @@ namespace ElvaRia.Desktop.Controllers
                 args.Error = new Exception("Single Sign On URL is not in a valid format.");
                 OnValidationAborted(args); return;
             }
-            if (null == callback)
-            {
-                callback = (state) =>
+            WaitCallback callback = (state) =>
                 {
                     try
                     {
@@ -100,7 +96,6 @@ namespace ElvaRia.Desktop.Controllers
                     }
                     this.OnValidationCompleted(args);
                 };
-            }
             // From here on, Completed or Aborted is raised on a thread-pool thread, so UI handlers
             // must marshal back to the dispatcher.
             ThreadPool.QueueUserWorkItem(callback);
@@ -108,8 +103,7 @@ namespace ElvaRia.Desktop.Controllers
 
         void ValidateUrl(string url)
         {
-            string sUrl = url;
-            HttpWebRequest request = WebRequest.Create(sUrl) as HttpWebRequest;
+            HttpWebRequest request = WebRequest.Create(url) as HttpWebRequest;
             using (HttpWebResponse response = request.GetResponse() as HttpWebResponse)
             {
                 HttpStatusCode status = response.StatusCode;
