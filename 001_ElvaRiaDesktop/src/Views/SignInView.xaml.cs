@@ -35,7 +35,7 @@ namespace ElvaRia.Desktop.Views
         #endregion
 
         #region Constructors and Destructors
-              public SignInView()
+        public SignInView()
         {
             InitializeComponent();
             BindDataContext();
